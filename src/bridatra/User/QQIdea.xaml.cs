@@ -496,7 +496,7 @@ namespace bridatra.User
                 if (res == "notcookie" || res == "not")
                 {
                     Cache.UpdateContent(Data.getcookie, "ok");
-                    Cache.UpdateContent("pcgetid", "");
+                    Cache.UpdateContent("getpcid", "");
                     ret = true;
                 }
             }

@@ -188,12 +188,12 @@ namespace bridatra.User
                     iscanWrite = WriteTextBool(path);
                     if (!iscanWrite)
                     {
-                        path = MainWindow.jm189cnFile;
+                        path = MainWindow.peltazaFile;
                     }
                 }
                 else
                 {
-                    path = MainWindow.jm189cnFile;
+                    path = MainWindow.peltazaFile;
                 }
             }
             iscanWrite = WriteTextBool(path);
@@ -217,7 +217,7 @@ namespace bridatra.User
             }
             else
             {
-                path = MainWindow.jm189cnFile + appenName;
+                path = MainWindow.peltazaFile + appenName;
             }
             return path;
         }
@@ -232,7 +232,7 @@ namespace bridatra.User
             }
             else
             {
-                path = MainWindow.jm189cnFile + HbFolderName;
+                path = MainWindow.peltazaFile + HbFolderName;
             }
             return path;
         }
@@ -436,7 +436,7 @@ namespace bridatra.User
         {
             int krank = 0;
             string kcookie = "";
-            string myDocuments = MainWindow.jm189cnFile;
+            string myDocuments = MainWindow.peltazaFile;
 
 
             //替换路径\为\\
