@@ -68,12 +68,7 @@ namespace bridatra.User
             {
                 //长边超过限制时上传缩小的图片
                 string uppath = picpath;
-                int maxwh = 0;
-                using (System.Drawing.Image img = System.Drawing.Image.FromFile(picpath))
-                {
-                    maxwh = Math.Max(img.Width, img.Height);
-                }
-                if (maxwh > Data.picMax)
+                if (Pic.MssMaxWh(picpath, Data.picMax, false, true))
                 {
                     uppath = MainWindow.JmOcrFileLs + picName;
                     Pic.GetSmallsx(picpath, Pic.Times(picpath, Data.picMax, false), uppath);
