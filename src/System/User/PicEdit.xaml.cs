@@ -51,6 +51,9 @@ namespace bridatra.User
         private decimal GetTtimes(string picname)
         {
             decimal times = Pic.Times(picname, CangridWH, false);
+            //记下新的比例，裁剪和保存按它换算
+            percendec = times;
+            DecimaltoText(percendec);
             return percendec;
         }
         /// <summary>

@@ -127,7 +127,7 @@ namespace bridatra.User
                 string getcookie = Cache.GetCache(Data.getcookie);
                 if (notcookie && getcookie == "ok")
                 {
-                    Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                    Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
                         if (!IsYsok())
                         {
@@ -147,15 +147,21 @@ namespace bridatra.User
                         }
 
                         ServicePointManager.DefaultConnectionLimit = 50;
-                        string url = Data.siteurl + "user/index_do.php?fmdo=login&dopost=login&gourl=" + gourl + "&servername=" + Data.servername;
+                        string url = Data.siteurl + "user/index_do.php?fmdo=login&dopost=login&servername=" + Data.servername;
+                        //用户名和密码放在POST正文中，不进地址
+                        byte[] postdata = System.Text.Encoding.UTF8.GetBytes("gourl=" + gourl);
 
                         string cook = "";
                         HttpWebRequest sendcode = (HttpWebRequest)WebRequest.Create(url);
-                        sendcode.Method = "GET";
-                        sendcode.ContentType = "text/html;charset=UTF-8";
+                        sendcode.Method = "POST";
+                        sendcode.ContentType = "application/x-www-form-urlencoded";
                         sendcode.UserAgent = Data.userAgent;
                         sendcode.CookieContainer = new CookieContainer();
                         sendcode.CookieContainer.SetCookies(new Uri(url), cook);
+                        using (Stream reqStream = sendcode.GetRequestStream())
+                        {
+                            reqStream.Write(postdata, 0, postdata.Length);
+                        }
 
                         HttpWebResponse response2 = (HttpWebResponse)sendcode.GetResponse();
                         string cookie = response2.Headers["Set-Cookie"];

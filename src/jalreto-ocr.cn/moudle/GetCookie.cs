@@ -159,7 +159,7 @@ namespace bridatra.User
                 NpoiClass.XlsxSaveFile(face, savefile);
                 Stringliary = new string[] { uname, money, rank, intrank, email, logintime, ieface, login };
             }
-            catch (WebException ex)
+            catch (Exception ex)
             {
                   Min.WriteLog(Min.GetErrLog("", ex));
             }
