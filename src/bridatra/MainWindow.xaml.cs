@@ -33,7 +33,7 @@ namespace bridatra
         public static String MyDocPath = Data.JmOcrSavePath()[0];
         public static String JmOcrFile = MainWindow.JmOcrResultSaveFile()[0];
         public static String JmOcrFileLs = MainWindow.JmOcrResultSaveFile()[1];
-        public static String peltazaFile = MainWindow.JmOcrResultSaveFile()[2];
+        public static String DefaultOcrSavePath = MainWindow.JmOcrResultSaveFile()[2];
 
         public static String Value = Data.Value;
 
@@ -91,7 +91,7 @@ namespace bridatra
             Pic.CreateFolder(savePathPdf2Jpg);
             if (savePath.Length < 3)
             {
-                savePathPdf2Jpg = MainWindow.peltazaFile + "\\Pdf2Jpg";
+                savePathPdf2Jpg = MainWindow.DefaultOcrSavePath + "\\Pdf2Jpg";
                 Pic.CreateFolder(savePathPdf2Jpg);
             }
             return savePathPdf2Jpg;
@@ -415,7 +415,7 @@ namespace bridatra
             {
                 if (!File.Exists(Data.SetJmconfigFileName()))
                 {
-                    if (!(Pic.CreateFolder(MainWindow.JmOcrFile) && Pic.CreateFolder(MainWindow.JmOcrFileLs) && Pic.CreateFolder(peltazaFile)))
+                    if (!(Pic.CreateFolder(MainWindow.JmOcrFile) && Pic.CreateFolder(MainWindow.JmOcrFileLs) && Pic.CreateFolder(DefaultOcrSavePath)))
                     {
                         Min.InfoMsn("创建配置文件夹失败，请确保该磁盘有写权限！");
                         return false;
@@ -687,7 +687,7 @@ namespace bridatra
             }
 
         }
-        private void ___Click(object sender, RoutedEventArgs e)
+        private void WindowMin_Click(object sender, RoutedEventArgs e)
         {
             WindowState = WindowState.Minimized;
         }
@@ -722,7 +722,7 @@ namespace bridatra
         /// 扫描仪
         /// </summary>
         #region 扫描仪
-        public void Anun_wia(object sender, RoutedEventArgs e)
+        public void Wia_Click(object sender, RoutedEventArgs e)
         {
             if (!IfLogin())
             {
@@ -2087,17 +2087,17 @@ namespace bridatra
         {
             String JmOcrFile = "";
             String JmOcrFileLs = "";
-            String peltazaFile = "";
+            String DefaultOcrSavePath = "";
             String[] str = null;
             try
             {
                 JmOcrFile = MainWindow.MyDocPath + "\\JmOcrFile\\";
                 JmOcrFileLs = MainWindow.MyDocPath + "\\JmOcrFile\\lingshi\\";
-                peltazaFile = Data.JmOcrSavePath()[1] + "\\peltaza\\";
-                str = new String[] { JmOcrFile, JmOcrFileLs, peltazaFile };
+                DefaultOcrSavePath = Data.JmOcrSavePath()[1] + "\\peltaza\\";
+                str = new String[] { JmOcrFile, JmOcrFileLs, DefaultOcrSavePath };
                 Pic.CreateFolder(JmOcrFile);
                 Pic.CreateFolder(JmOcrFileLs);
-                Pic.CreateFolder(peltazaFile);
+                Pic.CreateFolder(DefaultOcrSavePath);
             }
             catch (Exception ex)
             {

@@ -188,12 +188,12 @@ namespace bridatra.User
                     iscanWrite = WriteTextBool(path);
                     if (!iscanWrite)
                     {
-                        path = MainWindow.peltazaFile;
+                        path = MainWindow.DefaultOcrSavePath;
                     }
                 }
                 else
                 {
-                    path = MainWindow.peltazaFile;
+                    path = MainWindow.DefaultOcrSavePath;
                 }
             }
             iscanWrite = WriteTextBool(path);
@@ -217,7 +217,7 @@ namespace bridatra.User
             }
             else
             {
-                path = MainWindow.peltazaFile + appenName;
+                path = MainWindow.DefaultOcrSavePath + appenName;
             }
             return path;
         }
@@ -232,7 +232,7 @@ namespace bridatra.User
             }
             else
             {
-                path = MainWindow.peltazaFile + HbFolderName;
+                path = MainWindow.DefaultOcrSavePath + HbFolderName;
             }
             return path;
         }
@@ -436,7 +436,7 @@ namespace bridatra.User
         {
             int krank = 0;
             string kcookie = "";
-            string myDocuments = MainWindow.peltazaFile;
+            string myDocuments = MainWindow.DefaultOcrSavePath;
 
 
             //替换路径\为\\

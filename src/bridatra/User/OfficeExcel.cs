@@ -11,7 +11,7 @@ namespace bridatra.User
         /// 判断Excel版本
         /// </summary>
         /// <returns>返回版本号，如果出错则返回0</returns>
-        public static double JongCheckExcelVer()
+        public static double CheckExcelVer()
         {
             System.Type Ot = System.Type.GetTypeFromProgID("Excel.Application");
             if (Ot == null)
@@ -33,12 +33,12 @@ namespace bridatra.User
         /// 判断Excel版本，返回版本号
         /// </summary>
         /// <returns>返回版本号</returns>
-        public static string JongGetExcelVerStr()
+        public static string GetExcelVerStr()
         {
             string str;
             double d;
 
-            d = JongCheckExcelVer();
+            d = CheckExcelVer();
             str = " Office ";
             if (d == 0)
             {

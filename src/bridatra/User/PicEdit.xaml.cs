@@ -192,7 +192,7 @@ namespace bridatra.User
                 Min.WriteLog(Min.GetErrLog("", ex));
             }
         }
-        void MouseLeftButtonDown(object sender, MouseEventArgs e)
+        void Line_MouseDown(object sender, MouseEventArgs e)
         {
             this.iD++;
             try
@@ -219,7 +219,7 @@ namespace bridatra.User
                 Min.WriteLog(Min.GetErrLog("", exp));
             }
         }       
-        private void MouseLeftButtonUp(object sender, MouseEventArgs e)
+        private void Line_MouseUp(object sender, MouseEventArgs e)
         {
             try
             {
@@ -331,14 +331,14 @@ namespace bridatra.User
         {
             try
             {
-                this.answerCard.MouseDown -= new MouseButtonEventHandler(this.MouseLeftButtonDown);
-                this.answerCard.MouseUp -= new MouseButtonEventHandler(this.MouseLeftButtonUp);
+                this.answerCard.MouseDown -= new MouseButtonEventHandler(this.Line_MouseDown);
+                this.answerCard.MouseUp -= new MouseButtonEventHandler(this.Line_MouseUp);
                 this.answerCard.MouseMove -= this.MouseMove_History;
                 this.answerCard.MouseMove -= this.MouseMove_History2;
                 this.answerCard.MouseMove -= this.MouseMove_Main;
-                this.answerCard.MouseDown += new MouseButtonEventHandler(this.MouseLeftButtonDown);
+                this.answerCard.MouseDown += new MouseButtonEventHandler(this.Line_MouseDown);
                 this.answerCard.MouseMove += this.MouseMove_Main;
-                this.answerCard.MouseUp += new MouseButtonEventHandler(this.MouseLeftButtonUp);
+                this.answerCard.MouseUp += new MouseButtonEventHandler(this.Line_MouseUp);
                 this.MouseMove_Main = null;
                 this.MouseMove_History = null;
                 this.MouseMove_History2 = null;
@@ -358,9 +358,9 @@ namespace bridatra.User
         {
             try
             {
-                this.answerCard.MouseDown -= new MouseButtonEventHandler(this.MainWindow_MouseDown);
-                this.answerCard.MouseMove -= new MouseEventHandler(this.MainWindow_MouseMove);
-                this.answerCard.MouseUp -= new MouseButtonEventHandler(this.MainWindow_MouseUp);
+                this.answerCard.MouseDown -= new MouseButtonEventHandler(this.Cut_MouseDown);
+                this.answerCard.MouseMove -= new MouseEventHandler(this.Cut_MouseMove);
+                this.answerCard.MouseUp -= new MouseButtonEventHandler(this.Cut_MouseUp);
                 VarRectangle varRectangle = new VarRectangle(this.answerCard, GetPoints());
                 varRectangle.Init();
             }
@@ -483,7 +483,7 @@ namespace bridatra.User
                 Min.WriteLog(Min.GetErrLog("", ex));
             }
         }
-        private void ___Click(object sender, RoutedEventArgs e)
+        private void WindowMin_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -850,9 +850,9 @@ namespace bridatra.User
                 iSx = false;
                 XiaX = false;
                 rectup = true;
-                canvas2.MouseDown += new MouseButtonEventHandler(MainWindow_MouseDown);
-                canvas2.MouseMove += new MouseEventHandler(MainWindow_MouseMove);
-                canvas2.MouseUp += new MouseButtonEventHandler(MainWindow_MouseUp);
+                canvas2.MouseDown += new MouseButtonEventHandler(Cut_MouseDown);
+                canvas2.MouseMove += new MouseEventHandler(Cut_MouseMove);
+                canvas2.MouseUp += new MouseButtonEventHandler(Cut_MouseUp);
             }
             catch (Exception ex)
             {
@@ -909,7 +909,7 @@ namespace bridatra.User
         {
             rectangle.Visibility = Visibility.Hidden;           
         }
-        private void MainWindow_MouseUp(object sender, MouseButtonEventArgs e)
+        private void Cut_MouseUp(object sender, MouseButtonEventArgs e)
         {
             try
             {
@@ -927,9 +927,9 @@ namespace bridatra.User
                     }
                     CutImageOk();
                     rectup = false;
-                    canvas2.MouseDown -= new MouseButtonEventHandler(MainWindow_MouseDown);
-                    canvas2.MouseMove -= new MouseEventHandler(MainWindow_MouseMove);
-                    canvas2.MouseUp -= new MouseButtonEventHandler(MainWindow_MouseUp);
+                    canvas2.MouseDown -= new MouseButtonEventHandler(Cut_MouseDown);
+                    canvas2.MouseMove -= new MouseEventHandler(Cut_MouseMove);
+                    canvas2.MouseUp -= new MouseButtonEventHandler(Cut_MouseUp);
                 }
                 rectup = false;
             }
@@ -939,7 +939,7 @@ namespace bridatra.User
                 Min.WriteLog(Min.GetErrLog("", ex));
             }
         }
-        private void MainWindow_MouseMove(object sender, MouseEventArgs e)
+        private void Cut_MouseMove(object sender, MouseEventArgs e)
         {
             try
             {
@@ -967,7 +967,7 @@ namespace bridatra.User
                 Min.WriteLog(Min.GetErrLog("", ex));
             }
         }
-        private void MainWindow_MouseDown(object sender, MouseButtonEventArgs e)
+        private void Cut_MouseDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
