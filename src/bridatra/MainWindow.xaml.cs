@@ -743,9 +743,7 @@ namespace bridatra
                 try
                 {
                     Min.ScanWia(lvMain, pb, tb,popmsn);
-                    TextBlock tbfomat = new TextBlock();
-                    tbfomat.Text = Outformat();
-                    String format = Min.OcrFormat(tbfomat.Text)[0];
+                    String format = Min.OcrFormat(Outformat())[0];
                     Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
                     string[] ffileArray = Directory.GetFiles(JmOcrFile, "*.jpg", System.IO.SearchOption.TopDirectoryOnly);
                     if (ffileArray.Length != 0)
@@ -786,9 +784,7 @@ namespace bridatra
                 Application.Current.Dispatcher.Invoke((Action)(() =>
                 {
                     Min.Drop(lvMain, pb, tb, sender, e, FileNE()[1],popmsn);
-                    TextBlock tbfomat = new TextBlock();
-                    tbfomat.Text = Outformat();
-                    String format = Min.OcrFormat(tbfomat.Text)[0];
+                    String format = Min.OcrFormat(Outformat())[0];
                     Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
                 }));
                 string[] ffileArray = Directory.GetFiles(JmOcrFile, "*.jpg", System.IO.SearchOption.TopDirectoryOnly);
@@ -853,9 +849,7 @@ namespace bridatra
                     string[] ffileArray = Directory.GetFiles(JmOcrFile, "*.jpg", System.IO.SearchOption.TopDirectoryOnly);
                     if (ffileArray.Length != 0)
                     {
-                        TextBlock tbfomat = new TextBlock();
-                        tbfomat.Text = Outformat();
-                        String format = Min.OcrFormat(tbfomat.Text)[0];
+                        String format = Min.OcrFormat(Outformat())[0];
                         Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
 
                         tb.Visibility = System.Windows.Visibility.Visible;
@@ -913,9 +907,7 @@ namespace bridatra
 
 
                     Min.OpenFolder(lvMain, pb, tb, FileNE()[1],popmsn);
-                    TextBlock tbfomat = new TextBlock();
-                    tbfomat.Text = Outformat();
-                    String format = Min.OcrFormat(tbfomat.Text)[0];
+                    String format = Min.OcrFormat(Outformat())[0];
                     Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
                     string[] ffileArray = Directory.GetFiles(JmOcrFile, "*.jpg", System.IO.SearchOption.TopDirectoryOnly);
                     if (ffileArray.Length != 0)
@@ -992,9 +984,7 @@ namespace bridatra
                 lvMain.Items.RemoveAt(lvMain.SelectedIndex);
                 lvMain.Items.Refresh();
                 countTxt.Text = "图片数量:" + lvMain.Items.Count.ToString() + "张";
-                TextBlock tbfomat = new TextBlock();
-                tbfomat.Text = Outformat();
-                String format = Min.OcrFormat(tbfomat.Text)[0];
+                String format = Min.OcrFormat(Outformat())[0];
                 Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
             }
             catch (Exception ex)
@@ -1066,7 +1056,7 @@ namespace bridatra
                                 saveFilePath.Text = savepathtext;
                             }));
 
-                        Data.UpJmconfig("OcrSavePath", saveFilePath.Text.ToString());
+                        Data.UpJmconfig("OcrSavePath", saveFilePath.Text);
                     }
                     else
                     {
@@ -1095,10 +1085,9 @@ namespace bridatra
                 if (Min.IsStopOcr()) return;
                 Application.Current.Dispatcher.Invoke((Action)(() =>
                 {
-                    TextBlock tbfomat = new TextBlock();
-                    tbfomat.Text = Outformat();
+                    String outformat = Outformat();
                     String SetSaveFile = saveFilePath.Text;
-                    String format = Min.OcrFormat(tbfomat.Text)[0];
+                    String format = Min.OcrFormat(outformat)[0];
                     if (Data.IsHb())
                     {
                         Min.ProcessStart(SetSaveFile + Data.HbFolderName);
@@ -1130,11 +1119,9 @@ namespace bridatra
                 GetUrlParameter(true);
                 System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
                 {
-                    TabItem selectTi = (TabItem)OcrQh.SelectedItem;
-                    TextBlock tbfomat = new TextBlock();
-                    tbfomat.Text = Outformat();
-                    Min.SetTabMargin(tbfomat.Text, ocrtab, SetPageX);
-                    String format = Min.OcrFormat(tbfomat.Text)[0];
+                    String outformat = Outformat();
+                    Min.SetTabMargin(outformat, ocrtab, SetPageX);
+                    String format = Min.OcrFormat(outformat)[0];
                     
                     Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
 
@@ -1154,10 +1141,7 @@ namespace bridatra
 
             GetUrlParameter(false);
             Pic.DelJpgCache();
-            TabItem selectTi = (TabItem)OcrQh.SelectedItem;
-            TextBlock tbfomat = new TextBlock();
-            tbfomat.Text = Outformat();
-            String format = Min.OcrFormat(tbfomat.Text)[0];
+            String format = Min.OcrFormat(Outformat())[0];
             Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
         }
         #endregion
@@ -1186,7 +1170,7 @@ namespace bridatra
                 return;
             }
             
-            String[] MkeyArray = GetCookie.UserIfoArray(Data.Cookie());
+            GetCookie.UserIfoArray(Data.Cookie());
              Application.Current.Dispatcher.Invoke((Action)(() =>
               {
             rank.Text = "您是：" + Data.Rankinfo();
@@ -1245,7 +1229,6 @@ namespace bridatra
         #region 表格线框识别
         private void EchoTab_Click(object sender, EventArgs e)
         {
-            int format = SetOut.SelectedIndex;
                 if (table.IsChecked == true)
                 {
 
@@ -1303,10 +1286,9 @@ namespace bridatra
 
                 Application.Current.Dispatcher.Invoke((Action)(() =>
                             {
-                                TextBlock tbfomat = new TextBlock();
-                                tbfomat.Text = Outformat();
-                                String format = Min.OcrFormat(tbfomat.Text)[0];
-                                string FileExtensions = Min.OcrFormat(tbfomat.Text)[1];
+                                String outformat = Outformat();
+                                String format = Min.OcrFormat(outformat)[0];
+                                string FileExtensions = Min.OcrFormat(outformat)[1];
                                 /**
                                  * 获取文件
                                  */
@@ -1439,9 +1421,7 @@ namespace bridatra
                             tb.Text = "识别成功：1张图片";
                         }
                         Twinkle.FlashWindow(this, 5, 500);
-                        TextBlock tbfomat1 = new TextBlock();
-                        tbfomat1.Text = Outformat();
-                        String format1 = Min.OcrFormat(tbfomat1.Text)[0];
+                        String format1 = Min.OcrFormat(Outformat())[0];
                         Min.FormatListView(lvMain, countTxt, format1, FileNE()[0], FileNE()[1], false);
                         string lvmFilePath = saveFilePath.Text + Min.OcrFileName(PicName, format1, Pic.FilePage(PicPath), true) + "." + (FileNE()[1]);
 
@@ -1514,7 +1494,6 @@ namespace bridatra
             }
             string aoicrstates = ocrdj.Content.ToString();
 
-            string DelOcrOkFile = Cache.GetCache("DelOcrOkFile");
             try
             {
                 if (aoicrstates == "识别全部")
@@ -1544,16 +1523,15 @@ namespace bridatra
 
                         return;
                     }
-                    TextBlock tboutformat = new TextBlock();
-                    tboutformat.Text = Outformat();
-                    if (tboutformat.Text.Contains("ocrmf") && pagemsn > 1)
+                    String outformat = Outformat();
+                    if (outformat.Contains("ocrmf") && pagemsn > 1)
                     {
                         Min.NotVipMsn(pb, tb, "免费识别不支持批量提交！");
                         return;
                     }
 
                     Min.Language(LanguageText.Text);
-                    string OcrFormat = Min.OcrFormat(tboutformat.Text)[0];
+                    string OcrFormat = Min.OcrFormat(outformat)[0];
                     DjUrl(sender, e);
                     if (Data.Url().Contains("Card") & pagemsn > 3)
                     {
@@ -1763,9 +1741,7 @@ namespace bridatra
 
                     if (Djzt == "识别成功！")
                     {
-                        List<String> id = new List<String>();
-                        id.Add(Djzt);
-                        OcrOkCount += id.Count;
+                        OcrOkCount++;
                         Application.Current.Dispatcher.Invoke((Action)(() =>
                             {
                                 Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
@@ -1791,9 +1767,7 @@ namespace bridatra
                         else if (Djzt.Contains("识别为空"))
                         {
                             Min.ErrMsn(null, null, Djzt, false);
-                            List<String> id = new List<String>();
-                            id.Add(Djzt);
-                            OcrOkCount += id.Count;
+                            OcrOkCount++;
                             Application.Current.Dispatcher.Invoke((Action)(() =>
                             {
                                 Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
@@ -1870,40 +1844,38 @@ namespace bridatra
         public String Outformat()
         {
             TabItem OcrQ = null;
-            ComboBox outformat = null;
+            String outformat = "";
             try
             {
 
                 OcrQ = (TabItem)OcrQh.SelectedItem;
-                outformat = new ComboBox();
-                outformat.Text = "";
                 if (OcrQ.Name == "ocrxlsx")
                 {
-                    outformat.Text = "ocrxlsx" + outformatXlsx.SelectedIndex.ToString();
+                    outformat = "ocrxlsx" + outformatXlsx.SelectedIndex.ToString();
                 }
                 if (OcrQ.Name == "ocrtxt")
                 {
-                    outformat.Text = "ocrtxt" + outformatTxt.SelectedIndex.ToString();
+                    outformat = "ocrtxt" + outformatTxt.SelectedIndex.ToString();
                 }
                 if (OcrQ.Name == "ocrcard")
                 {
-                    outformat.Text = "ocrcard" + outformatCard.SelectedIndex.ToString();
+                    outformat = "ocrcard" + outformatCard.SelectedIndex.ToString();
                 }
                 if (OcrQ.Name == "ocrReduction")
                 {
-                    outformat.Text = "ocrReduction" + outformatReduction.SelectedIndex.ToString();
+                    outformat = "ocrReduction" + outformatReduction.SelectedIndex.ToString();
                 }
                 if (OcrQ.Name == "ocrmf")
                 {
-                    outformat.Text = "ocrmf" + outformatmf.SelectedIndex.ToString();
+                    outformat = "ocrmf" + outformatmf.SelectedIndex.ToString();
                 }
             }
             catch (Exception ex)
             {
                 Min.WriteLog(Min.GetErrLog("", ex));
             }
-            Cache.UpdateContent("outformat", outformat.Text.ToString());
-            return outformat.Text;
+            Cache.UpdateContent("outformat", outformat);
+            return outformat;
         }
         public String[] FileNE()
         {
@@ -1994,7 +1966,7 @@ namespace bridatra
 
 
                 TabItem selectTi = (TabItem)OcrQh.SelectedItem;
-                String getindex = selectTi.Name.ToString();
+                String getindex = selectTi.Name;
                 if (getindex != "ocrcard")
                 {
                     iscardhb.IsChecked = false;

@@ -146,7 +146,7 @@ namespace bridatra.User
 
         public static string Outformat()
         {
-            string value = Cache.GetCache("outformat").ToString();
+            string value = Cache.GetCache("outformat");
             return value;
         }
 
@@ -163,7 +163,7 @@ namespace bridatra.User
         public static string LanguageText()
         {
 
-            string value = Cache.GetCache("LanguageText").ToString();
+            string value = Cache.GetCache("LanguageText");
             return value;
         }
 
@@ -446,7 +446,7 @@ namespace bridatra.User
             {
                 if (!File.Exists(Data.SetJmconfigFileName()))
                 {
-                    string krankValue = CSQLiteHelper.SelectDB("krank").ToString();
+                    string krankValue = CSQLiteHelper.SelectDB("krank");
                     if (krankValue != "" && null != krankValue)
                     {
                         krank = int.Parse(krankValue);
@@ -454,8 +454,8 @@ namespace bridatra.User
 
                     if (krank > 8)
                     {
-                        kcookie = CSQLiteHelper.SelectDB("kcookie").ToString();
-                        myDocuments = CSQLiteHelper.SelectDB("OcrSavePath").ToString();
+                        kcookie = CSQLiteHelper.SelectDB("kcookie");
+                        myDocuments = CSQLiteHelper.SelectDB("OcrSavePath");
                         myDocuments = Regex.Replace(myDocuments, @"\\", @"\\");
                     }
                     GC.Collect();

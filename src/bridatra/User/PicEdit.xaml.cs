@@ -660,9 +660,9 @@ namespace bridatra.User
                 float angler1 = 0;
                 float anglel1 = 0;
                 if (anglel.Text != "")
-                    anglel1 = Convert.ToSingle(anglel.Text.ToString());
+                    anglel1 = Convert.ToSingle(anglel.Text);
                 if (angler.Text != "")
-                    angler1 = Convert.ToSingle(angler.Text.ToString());
+                    angler1 = Convert.ToSingle(angler.Text);
                 if (anglel1 < 1 && angler1 < 1)
                 {
                     Min.InfoMsn("旋转角度不能小于1！");
@@ -756,7 +756,7 @@ namespace bridatra.User
             string perc = "";
             try
             {
-                perc = percentage.Text.ToString();
+                perc = percentage.Text;
                 percendec = Pic.PerctangleToDecimal(perc);
                 string pic = MainWindow.JmOcrFileLs + Path.GetFileName(picpath) + thumbnainame;
                 CangridWH = Convert.ToInt32(cwh * percendec);
