@@ -102,11 +102,11 @@ namespace bridatra
         {
 
             Test();
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 tb.Visibility = System.Windows.Visibility.Visible;
                 tb.Text = "正在打开文件...";
-            }));
+            });
 
             String huixiu = "not";
 
@@ -123,11 +123,11 @@ namespace bridatra
                 Nullable<bool> result = dlg.ShowDialog();
                 if (result == true)
                 {
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         tb.Visibility = System.Windows.Visibility.Visible;
                         tb.Text = "文件已打开，正在处理...";
-                    }));
+                    });
 
                     foreach (var fileName in dlg.FileNames)
                     {
@@ -166,7 +166,7 @@ namespace bridatra
                     Min.ProcessStart(Pdf2FlilePath2);
                     dlg = null;
                     GC.Collect();
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         pb.Visibility = System.Windows.Visibility.Hidden;
 
@@ -174,24 +174,24 @@ namespace bridatra
                         double pplbValue = 3;
                         pb.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action<DependencyProperty, object>(pb.SetValue), System.Windows.Controls.Primitives.RangeBase.ValueProperty, pplbValue);
 
-                    }));
+                    });
                 }
                 else
                 {
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         pb.Visibility = System.Windows.Visibility.Hidden;
                         tb.Visibility = System.Windows.Visibility.Hidden;
-                    }));
+                    });
                 }
             }
             catch (Exception ex)
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     pb.Visibility = System.Windows.Visibility.Hidden;
                     tb.Visibility = System.Windows.Visibility.Hidden;
-                }));
+                });
                 Min.ExMsnStr(ex.ToString());
                 Min.WriteLog(Min.GetErrLog("", ex));
             }
@@ -215,14 +215,14 @@ namespace bridatra
 
 
 
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 tb.Visibility = System.Windows.Visibility.Visible;
                 tb.Text = "正在处理，请稍候...";
                 pb.Visibility = System.Windows.Visibility.Visible;
                 double pplbValue = 3;
                 pb.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action<DependencyProperty, object>(pb.SetValue), System.Windows.Controls.Primitives.RangeBase.ValueProperty, pplbValue);
-            }));
+            });
 
             String savePathPdf2Jpg = Pdf2FlilePath();
             try
@@ -234,12 +234,12 @@ namespace bridatra
                 if (result == true)
                 {
 
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         tb.Visibility = System.Windows.Visibility.Visible;
                         tb.Text = "正在处理，请稍候...";
                         pb.Visibility = System.Windows.Visibility.Visible;
-                    }));
+                    });
                     foreach (var fileName in dlg.FileNames)
                     {
                         int fileok = FileStatus.FileIsOpen(fileName);
@@ -282,12 +282,12 @@ namespace bridatra
                                 Min.WriteLog(Min.GetErrLog("", ex));
                             }
                         }
-                        Application.Current.Dispatcher.Invoke((Action)(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                               {
                                 pb.Visibility = System.Windows.Visibility.Hidden;
 
                                   tb.Visibility = System.Windows.Visibility.Hidden;
-                              }));
+                              });
 
                     }
 
@@ -298,12 +298,12 @@ namespace bridatra
                 Min.ExMsnStr(ex.ToString());
                 Min.WriteLog(Min.GetErrLog("", ex));
             }
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 pb.Visibility = System.Windows.Visibility.Hidden;
 
                 tb.Visibility = System.Windows.Visibility.Hidden;
-            }));
+            });
         }
         #endregion
         /// <summary>
@@ -347,14 +347,14 @@ namespace bridatra
 
         private void Csv_Click(object sender, RoutedEventArgs e)
         {
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 tb.Visibility = System.Windows.Visibility.Visible;
                 tb.Text = "正在处理，请稍候...";
                 pb.Visibility = System.Windows.Visibility.Visible;
                 double pplbValue = 3;
                 pb.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action<DependencyProperty, object>(pb.SetValue), System.Windows.Controls.Primitives.RangeBase.ValueProperty, pplbValue);
-            }));
+            });
             String newFile = Min.SetFileName(true, "xls", false);
             try
             {
@@ -445,7 +445,7 @@ namespace bridatra
         #region 登录注册退出模块
         private void IsLoginUpUi()
         {
-            System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 try
                 {
@@ -492,7 +492,7 @@ namespace bridatra
                 }
 
 
-            }));
+            });
         }
 
         private void Signout_Click(object sender, RoutedEventArgs e)
@@ -500,7 +500,7 @@ namespace bridatra
             try
             {
                 if (Min.IsStopOcr()) return;
-                System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
 
                     Data.UpJmconfig("cookie", "");
@@ -517,7 +517,7 @@ namespace bridatra
                         GC.SuppressFinalize(face.Source);
                         GC.Collect();
                     }
-                }));
+                });
                 
             }
             catch (Exception ex)
@@ -537,7 +537,7 @@ namespace bridatra
             {
                 try
                 {
-                    System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                    System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
                         FaceSource();
                         LogReg.Text = Data.Uname();
@@ -553,7 +553,7 @@ namespace bridatra
 
                         }
                         signout.Text = "退出";
-                    }));
+                    });
                     if (popuser.IsMouseOver)
                     {
                         pop1.IsOpen = true;
@@ -613,7 +613,7 @@ namespace bridatra
         private void Frm_ChangeTextEvent()
         {
 
-            System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 if (LogReg.Text != "您已登录")
                 {
@@ -624,14 +624,14 @@ namespace bridatra
 
 
 
-            }));
+            });
 
 
         }
         private void FaceSource()
         {
             string downowface = "";
-            System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 try
                 {
@@ -650,7 +650,7 @@ namespace bridatra
                     Min.WriteLog(Min.GetErrLog("", ex));
                 }
 
-            }));
+            });
         }
         #endregion
 
@@ -735,7 +735,7 @@ namespace bridatra
             }
             if (Min.IsStopOcr()) return;
             Pic.CreateFolder(JmOcrFile);
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 tb.Visibility = System.Windows.Visibility.Hidden;
                 pb.Visibility = System.Windows.Visibility.Hidden;
@@ -763,7 +763,7 @@ namespace bridatra
                     tb.Visibility = System.Windows.Visibility.Hidden;
                 }
 
-            }));
+            });
         }
         #endregion
         /// <summary>
@@ -781,21 +781,21 @@ namespace bridatra
             try
             {
 
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     Min.Drop(lvMain, pb, tb, sender, e, FileNE()[1],popmsn);
                     String format = Min.OcrFormat(Outformat())[0];
                     Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
-                }));
+                });
                 string[] ffileArray = Directory.GetFiles(JmOcrFile, "*.jpg", System.IO.SearchOption.TopDirectoryOnly);
                 if (ffileArray.Length != 0)
                 {
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         tb.Visibility = System.Windows.Visibility.Visible;
                         tb.Text = "处理完毕，请“提交识别”！";
                         Twinkle.FlashWindow(this, 5, 500);
-                    }));
+                    });
                 }
 
             }
@@ -803,11 +803,11 @@ namespace bridatra
             {
                 Min.ExMsnStr(ex.ToString());
                 Min.WriteLog(Min.GetErrLog("", ex));
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     pb.Visibility = System.Windows.Visibility.Hidden;
                     tb.Visibility = System.Windows.Visibility.Hidden;
-                }));
+                });
             }
         }
         #endregion
@@ -836,7 +836,7 @@ namespace bridatra
                 }
 
 
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     Pic.CreateFolder(JmOcrFile);
                     tb.Visibility = System.Windows.Visibility.Visible;
@@ -857,7 +857,7 @@ namespace bridatra
                         Twinkle.FlashWindow(this, 5, 500);
                     }
 
-                }));
+                });
 
             }
             catch (Exception ex)
@@ -892,7 +892,7 @@ namespace bridatra
 
                 Pic.CreateFolder(JmOcrFile);
 
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     tb.Visibility = System.Windows.Visibility.Visible;
                     tb.Text = "正在处理，请稍候...";
@@ -919,7 +919,7 @@ namespace bridatra
                         Twinkle.FlashWindow(this, 5, 500);
                     }
 
-                }));
+                });
 
             }
             catch (Exception ex)
@@ -954,11 +954,11 @@ namespace bridatra
                     Pic.CreateFolder(JmOcrFile);
                 }
 
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     countTxt.Text = "图片数量:0张";
                     tb.Visibility = System.Windows.Visibility.Hidden;
-                }));
+                });
             }
             catch (Exception ex)
             {
@@ -1051,10 +1051,10 @@ namespace bridatra
                     bool savepathsave = Data.IsDirectoryWriteLine(savepathtext);
                     if (savepathsave && !savepathtext.Contains("Program"))
                     {
-                        Application.Current.Dispatcher.Invoke((Action)(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                             {
                                 saveFilePath.Text = savepathtext;
-                            }));
+                            });
 
                         Data.UpJmconfig("OcrSavePath", saveFilePath.Text);
                     }
@@ -1083,7 +1083,7 @@ namespace bridatra
             try
             {
                 if (Min.IsStopOcr()) return;
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     String outformat = Outformat();
                     String SetSaveFile = saveFilePath.Text;
@@ -1096,7 +1096,7 @@ namespace bridatra
                         Min.ProcessStart(SetSaveFile);
                     }
                    
-                }));
+                });
                 
             }
             catch (Exception ex)
@@ -1117,7 +1117,7 @@ namespace bridatra
             {
                 if (Min.IsStopOcr()) return;
                 GetUrlParameter(true);
-                System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
                     String outformat = Outformat();
                     Min.SetTabMargin(outformat, ocrtab, SetPageX);
@@ -1125,7 +1125,7 @@ namespace bridatra
                     
                     Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
 
-                }));
+                });
 
 
 
@@ -1155,10 +1155,10 @@ namespace bridatra
             {
                 return;
             }
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                Min.BuyWin(DialogResult);
-            }));
+            });
 
         }
         #endregion
@@ -1171,7 +1171,7 @@ namespace bridatra
             }
             
             GetCookie.UserIfoArray(Data.Cookie());
-             Application.Current.Dispatcher.Invoke((Action)(() =>
+             Application.Current.Dispatcher.Invoke(() =>
               {
             rank.Text = "您是：" + Data.Rankinfo();
             username.Text = "昵称:" + Data.Uname();
@@ -1184,7 +1184,7 @@ namespace bridatra
                 money.Text = Data.jianch + ",专注精准识别！";
 
             }
-                 }));
+                 });
         }
         #endregion
 
@@ -1284,7 +1284,7 @@ namespace bridatra
             {
                 bool ishb = Data.IsHb();
 
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                             {
                                 String outformat = Outformat();
                                 String format = Min.OcrFormat(outformat)[0];
@@ -1350,7 +1350,7 @@ namespace bridatra
                                     Min.ProcessStart(lvmFilePath);
 
                                 }
-                            }));
+                            });
                 string Ocr_doubledcount = Cache.GetCache("Ocr_doubled");
                 if (Ocr_doubledcount == "ok")
                 {
@@ -1382,7 +1382,7 @@ namespace bridatra
                 Cache.UpdateContent("name", nfo.Name);
                 string PicName = Path.GetFileNameWithoutExtension(PicPath);
                 String Djzt = Http2Web.UpLoadFile(nfo.Name, lvMain);
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     if (Djzt != "识别成功！")
                     {
@@ -1430,7 +1430,7 @@ namespace bridatra
                             Min.OcrProcessStart(lvmFilePath);
                         }
                     }
-                }));
+                });
             }
             catch (Exception ex)
             {
@@ -1501,15 +1501,15 @@ namespace bridatra
                     Pic.DelOcrOkFile();
                 }
 
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     //清除识别进度
                     double tbOcrValue = 0;
                     int OcrValue = (int)tbOcrValue;
                     tb.Text = ocrtxt + OcrValue.ToString() + "%";
                     web.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action<DependencyProperty, object>(web.SetValue), System.Windows.Controls.Primitives.RangeBase.ValueProperty, tbOcrValue);
-                }));
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                });
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     int pagemsn = lvMain.Items.Count;
                     if (pagemsn > Data.MaxPage)
@@ -1601,7 +1601,7 @@ namespace bridatra
                         return;
                     }
                     OcrDj();
-                }));
+                });
             }
 
 
@@ -1617,12 +1617,12 @@ namespace bridatra
         public void OcrDj()
         {
 
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 tb.Visibility = System.Windows.Visibility.Visible;
                 tb.Text = "正在识别，勿关闭窗口,请稍候...";
                 web.Visibility = System.Windows.Visibility.Visible;
-            }));
+            });
 
             try
             {
@@ -1659,13 +1659,13 @@ namespace bridatra
                 }
             }
             Pic.DeleteFile(hbfile + ".txt");
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 web.Visibility = System.Windows.Visibility.Hidden;
                 pb.Visibility = System.Windows.Visibility.Hidden;
                 allocr = 0;
                 Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],isocrallok);
-            }));
+            });
             if (File.Exists(hbfile))
             {
                 Min.OcrProcessStart(hbfile);
@@ -1725,7 +1725,7 @@ namespace bridatra
                     {
                         Djzt = "识别成功！";
                     }
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                         {
                             double tboCRvALUE = 0;
                             string SetValue = "正在识别,勿关闭窗口,已识别：";
@@ -1736,24 +1736,24 @@ namespace bridatra
 
                             web.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action<DependencyProperty, object>(web.SetValue), System.Windows.Controls.Primitives.RangeBase.ValueProperty, tboCRvALUE);
 
-                        }));
+                        });
 
 
                     if (Djzt == "识别成功！")
                     {
                         OcrOkCount++;
-                        Application.Current.Dispatcher.Invoke((Action)(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                             {
                                 Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
 
-                            }));
+                            });
 
                     }
                     else
                     {
                         if (Djzt.Contains("版本错误"))
                         {
-                            Application.Current.Dispatcher.Invoke((Action)(() =>
+                            Application.Current.Dispatcher.Invoke(() =>
                                 {
                                     Min.ErrMsn(pb, tb, Djzt, true);
                                     
@@ -1761,18 +1761,18 @@ namespace bridatra
                                     Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
 
                                     web.Visibility = System.Windows.Visibility.Hidden;
-                                }));
+                                });
                             return isocrallok;
                         }
                         else if (Djzt.Contains("识别为空"))
                         {
                             Min.ErrMsn(null, null, Djzt, false);
                             OcrOkCount++;
-                            Application.Current.Dispatcher.Invoke((Action)(() =>
+                            Application.Current.Dispatcher.Invoke(() =>
                             {
                                 Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
 
-                            }));
+                            });
                         }
                         else if (Djzt != "识别成功！")
                         {
@@ -1781,16 +1781,16 @@ namespace bridatra
                                 Min.ErrMsn(null, null, Djzt, false);
                             }
 
-                            Application.Current.Dispatcher.Invoke((Action)(() =>
+                            Application.Current.Dispatcher.Invoke(() =>
                                 {
                                     Min.FormatListView(lvMain, countTxt, format, FileNE()[0], FileNE()[1],false);
 
-                                }));
+                                });
                         }
                     }
                 }
                 Cache.UpdateList("ocrfilenameList", formsTemp);
-                System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
                     if (rank > 18)
                     {
@@ -1812,7 +1812,7 @@ namespace bridatra
                         ocrdj.Content = "识别全部";
 
                     }
-                }));
+                });
                 if (OcrOkCount == 1 && !Data.IsHb())
                 {
                     if (File.Exists(Min.SetFileName(false)))
@@ -1925,7 +1925,7 @@ namespace bridatra
         #region 获取URL配置参数
         private void GetUrlParameter(bool delhb=false)
         {
-            System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
 
                 string table = this.table.IsChecked.ToString();
@@ -2045,7 +2045,7 @@ namespace bridatra
 
                 Cache.UpdateContent("ImgAuto", RemarkUrl);
 
-            }));
+            });
         }
 
         #endregion

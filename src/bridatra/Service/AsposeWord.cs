@@ -22,11 +22,11 @@ namespace bridatra.Service
             string docx = Path.ChangeExtension(pdf, ".docx");
             PdfToDocx(pdf, docx, (i, count) =>
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     pb.Value = i * 100 / count;
                     tb.Text = "正在转换，已完成：" + i + "/" + count + "页";
-                }));
+                });
             });
             Min.ProcessStart(docx);
         }

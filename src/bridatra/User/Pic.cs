@@ -473,7 +473,7 @@ namespace bridatra.User
                     for (int i = 0; i < count; i++)
                     {
                         int n = i + 1;
-                        Application.Current.Dispatcher.Invoke((Action)(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                         {
                             if (tb != null)
                             {
@@ -486,7 +486,7 @@ namespace bridatra.User
                                 pb.Maximum = count;
                                 pb.Value = n;
                             }
-                        }));
+                        });
                         fs.Position = 0;
                         PDFtoImage.Conversion.SaveJpeg(outname + "_p" + n + ".jpg", fs, i, true);
                     }
