@@ -184,7 +184,7 @@ namespace bridatra.User
         {
             try
             {
-                if (msntitle.Content.ToString() == "请选择执行" && msntxt.Text.Contains(".dll"))
+                if (msntitle.Content.ToString() == chiceMsntitle && msntxt.Text.Contains(".dll"))
                 {
                     MessageBox.Show("此DLL为程序依赖组件，缺少将不能正常运行，请点击确定执行，谢谢！", "错误警告");
                     return;
@@ -268,7 +268,7 @@ namespace bridatra.User
                 Image image = sender as Image;
                 if (image.Tag.ToString() == "close")
                 {
-                    if (msntitle.Content.ToString() == "请选择执行" && msntxt.Text.Contains(".dll"))
+                    if (msntitle.Content.ToString() == chiceMsntitle && msntxt.Text.Contains(".dll"))
                     {
                         MessageBox.Show("此DLL为程序依赖组件，缺少将不能正常运行，请点击确定下载，谢谢！", "错误警告");
                         return;

@@ -139,7 +139,7 @@ namespace bridatra.User
                 this.MouseMove_Main = new MouseEventHandler(this.HenX_MouseMove);
                 this.MouseMove_History = new MouseEventHandler(this.ShuX_MouseMove);
                 this.MouseMove_History2 = new MouseEventHandler(this.XiaX_MouseMove);
-                this.F_MouseMove();
+                this.SetMouseMove();
                 iSx = false;
                 XiaX = false;
             }
@@ -156,7 +156,7 @@ namespace bridatra.User
                 this.MouseMove_Main = new MouseEventHandler(this.XiaX_MouseMove);
                 this.MouseMove_History = new MouseEventHandler(this.HenX_MouseMove);
                 this.MouseMove_History2 = new MouseEventHandler(this.ShuX_MouseMove);
-                this.F_MouseMove();
+                this.SetMouseMove();
                 iSx = false;
                 iHx = false;
             }
@@ -182,7 +182,7 @@ namespace bridatra.User
                 this.MouseMove_Main = new MouseEventHandler(this.ShuX_MouseMove);
                 this.MouseMove_History = new MouseEventHandler(this.HenX_MouseMove);
                 this.MouseMove_History2 = new MouseEventHandler(this.XiaX_MouseMove);
-                this.F_MouseMove();
+                this.SetMouseMove();
                 iHx = false;
                 XiaX = false;
             }
@@ -327,7 +327,7 @@ namespace bridatra.User
         private float Y;
         Rect rect;
         Point point;
-        private void F_MouseMove()
+        private void SetMouseMove()
         {
             try
             {
