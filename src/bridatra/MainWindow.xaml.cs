@@ -267,6 +267,7 @@ namespace bridatra
                             }
                             catch (Exception ex)
                             {
+                                Pic.DeleteFile(fileName + ".pdf");
                                 Min.ExMsnStr(ex.ToString());
                                 Min.WriteLog(Min.GetErrLog("", ex));
                             }
@@ -1474,6 +1475,7 @@ namespace bridatra
             catch (Exception ex)
             {
                 Min.WriteLog(Min.GetErrLog(format, ex));
+                isOcronejpg = false;
             }
 
             return isOcronejpg;

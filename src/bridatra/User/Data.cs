@@ -409,6 +409,7 @@ namespace bridatra.User
             }
             catch (Exception)
             {
+                bitmap?.Dispose();
                 return false;
             }
         }

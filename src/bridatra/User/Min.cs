@@ -660,7 +660,14 @@ namespace bridatra.User
             {
                 foreach (Process p in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(exePath)))
                 {
-                    p.Kill();
+                    try
+                    {
+                        p.Kill();
+                    }
+                    catch (Exception ex)
+                    {
+                        WriteLog(GetErrLog(exePath, ex));
+                    }
                 }
             }
             catch (Exception ex)

@@ -247,6 +247,7 @@ namespace bridatra.User
             {
                 if (this.isMouseDown && iHx)
                 {
+                    if (this.line != null) this.answerCard.Children.Remove(this.line);
                     this.line = new Line();
                     this.line.X1 = this.startPoint.X;
                     this.line.Y1 = this.startPoint.Y;
@@ -300,6 +301,7 @@ namespace bridatra.User
             {
                 if (this.isMouseDown && iSx)
                 {
+                    if (this.line != null) this.answerCard.Children.Remove(this.line);
                     this.line = new Line();
                     this.line.X1 = this.startPoint.X;
                     this.line.Y1 = this.startPoint.Y;
@@ -387,6 +389,7 @@ namespace bridatra.User
                     this.g.Clear(bgcolor);
                     this.bt.Save(pic);
                     this.img.Source = Pic.GetImage(pic);
+                    this.g.Dispose();
                     this.g = Graphics.FromImage(this.bt);
                     GC.Collect();
                 }
@@ -447,6 +450,8 @@ namespace bridatra.User
                 {
                     Bitmap bmp = new Bitmap(bt);
                     now.Push(bmp);
+                    g.Dispose();
+                    bt.Dispose();
                     bt = history.Pop();
                     bt.Save(pic);
                     img.Source = Pic.GetImage(pic);
@@ -557,7 +562,7 @@ namespace bridatra.User
             imgjpg.Visibility = Visibility.Hidden;
             try
             {
-                FileStream fs = new FileStream(path, FileMode.Create);
+                using FileStream fs = new FileStream(path, FileMode.Create);
                 RenderTargetBitmap rtb = new RenderTargetBitmap((int)this.answerCard.ActualWidth, (int)this.answerCard.ActualHeight, 0, 0, PixelFormats.Pbgra32);
                 rtb.Render(answerCard);
                 BitmapEncoder encoder = new TiffBitmapEncoder();
@@ -674,6 +679,7 @@ namespace bridatra.User
                     Min.InfoMsn("左右不能同时旋转！");
                     anglel.Text = "";
                     angler.Text = "";
+                    return;
                 }
                 if (anglel1 > 0 && angler1 < 1)
                 {
@@ -923,6 +929,9 @@ namespace bridatra.User
                         CutImageNot();
                         rectangle.Visibility = Visibility.Hidden;
                         rectup = false;
+                        canvas2.MouseDown -= new MouseButtonEventHandler(Cut_MouseDown);
+                        canvas2.MouseMove -= new MouseEventHandler(Cut_MouseMove);
+                        canvas2.MouseUp -= new MouseButtonEventHandler(Cut_MouseUp);
                         return;
                     }
                     CutImageOk();
